@@ -117,6 +117,10 @@ namespace ConfigNS
          {
             throw new IOException("Fehler beim Speichern der Konfigurationsdatei '" + fileName + "': " + e.Message);
          }
+         catch (UnauthorizedAccessException e)
+         {
+            throw new IOException("Fehler beim Speichern der Konfigurationsdatei '" + fileName + "': " + e.Message, e);
+         }
          catch (XmlException e)
          {
             throw new XmlException("Fehler beim Speichern der Konfigurationsdatei '" + fileName + "': " + e.Message, e);
@@ -164,11 +168,11 @@ namespace ConfigNS
          
          this.sections = new Sections();
          // The root element must be named config.
-         foreach (XmlNode xmlSection in xmlDocument.SelectSingleNode("config").ChildNodes)
+         foreach (XmlNode xmlSection in xmlDocument.SelectSingleNode("config").SelectNodes("*"))
          {
             // A repeated section element name makes Add throw an ArgumentException.
             this.sections.Add(xmlSection.Name);
-            foreach (XmlNode setting in xmlDocument.SelectSingleNode("/config/" + xmlSection.Name).ChildNodes) {
+            foreach (XmlNode setting in xmlDocument.SelectSingleNode("/config/" + xmlSection.Name).SelectNodes("*")) {
                this.sections[xmlSection.Name].settings.Add(setting.Name, setting.InnerText);
             }
          }

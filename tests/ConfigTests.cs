@@ -81,12 +81,16 @@ namespace ConfigNS.Tests
          string text = File.ReadAllText(config.FileName);
          Assert.DoesNotContain("old", text);
          Assert.DoesNotContain("gone", text);
+
+         // A folder in the file's place denies writing even to root, as a write-protected folder does.
+         Directory.CreateDirectory(Path.Combine(this.folder, "locked.xml"));
+         Assert.Throws<IOException>(() => new Config("locked.xml", this.folder).Save());
       }
 
       [Fact]
       public void ReadFileReplacesSectionsWithFileContents()
       {
-         Config config = NewConfig("<config><app><title>Test</title></app></config>");
+         Config config = NewConfig("<config><!-- a --><app><!-- b --><title>Test</title></app></config>");
          config.ReadFile();
 
          Assert.False(config.sections.SectionExists("db"));
