@@ -225,11 +225,12 @@ namespace ConfigNS
 
       private Config cfg;
 
-		private void InitializeComponent() {                                                                  // NOTE: The following procedure is required by the Windows Form Designer. It can be modified using the Windows Form Designer. Do not modify it using the code editor.
-			this.buttonOK = new System.Windows.Forms.Button();                                                 
-         this.buttonCancel = new System.Windows.Forms.Button();                                                 
-         this.treeViewConfig = new System.Windows.Forms.TreeView();                                                 
-         this.labelKey = new System.Windows.Forms.Label();                                                 
+		// NOTE: The following procedure is required by the Windows Form Designer. It can be modified using the Windows Form Designer. Do not modify it using the code editor.
+		private void InitializeComponent() {
+			this.buttonOK = new System.Windows.Forms.Button();
+         this.buttonCancel = new System.Windows.Forms.Button();
+         this.treeViewConfig = new System.Windows.Forms.TreeView();
+         this.labelKey = new System.Windows.Forms.Label();
          this.textBoxValue = new System.Windows.Forms.TextBox();
          this.SuspendLayout();
          // buttonOK
@@ -239,7 +240,7 @@ namespace ConfigNS
 			this.buttonOK.Size = new System.Drawing.Size(75, 23);
 			this.buttonOK.TabIndex = 0;
 			this.buttonOK.Text = "Speichern";
-	      this.buttonOK.UseVisualStyleBackColor = true;                                                         
+	      this.buttonOK.UseVisualStyleBackColor = true;
 			this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
          // buttonCancel
 			this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
@@ -248,7 +249,7 @@ namespace ConfigNS
 			this.buttonCancel.Size = new System.Drawing.Size(75, 23);
 			this.buttonCancel.TabIndex = 1;
 			this.buttonCancel.Text = "Abbrechen";
-	      this.buttonCancel.UseVisualStyleBackColor = true;                                                     
+	      this.buttonCancel.UseVisualStyleBackColor = true;
 			this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
          // treeViewConfig
 			this.treeViewConfig.Location = new System.Drawing.Point(48, 17);
