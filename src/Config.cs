@@ -371,8 +371,8 @@ namespace ConfigNS
 
       private void textBoxValue_TextChanged(object sender, EventArgs e)
       {
-         string _confKey = treeViewConfig.SelectedNode.Name.ToString();
-         string _confSection = treeViewConfig.SelectedNode.Parent.Name.ToString();
+         string _confKey = treeViewConfig.SelectedNode.Name;
+         string _confSection = treeViewConfig.SelectedNode.Parent.Name;
 
          // The comparison keeps a plain selection from enabling the save button; the box is
          // enabled only while a setting node is selected.
