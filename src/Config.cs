@@ -172,8 +172,8 @@ namespace ConfigNS
          {
             // A repeated section element name makes Add throw an ArgumentException.
             this.sections.Add(xmlSection.Name);
-            foreach (XmlNode setting in xmlDocument.SelectSingleNode("/config/" + xmlSection.Name).SelectNodes("*")) {
-               this.sections[xmlSection.Name].settings.Add(setting.Name, setting.InnerText);
+            foreach (XmlNode xmlSetting in xmlDocument.SelectSingleNode("/config/" + xmlSection.Name).SelectNodes("*")) {
+               this.sections[xmlSection.Name].settings.Add(xmlSetting.Name, xmlSetting.InnerText);
             }
          }
       }
